@@ -42,7 +42,8 @@ namespace GarlanixUIUtilities.Helpers
         {
             using (RegistryKey key = Registry.LocalMachine.OpenSubKey(@"SOFTWARE\Microsoft\Windows NT\CurrentVersion"))
             {
-                return double.Parse(key.GetValue("CurrentMajorVersionNumber") + "." + key.GetValue("CurrentMinorVersionNumber"), CultureInfo.InvariantCulture);
+                object major = key.GetValue("CurrentMajorVersionNumber");
+                return double.Parse(major != null ? major + "." + key.GetValue("CurrentMinorVersionNumber") : (string)key.GetValue("CurrentVersion"), CultureInfo.InvariantCulture);
             }
         }
     }

@@ -41,6 +41,7 @@ namespace FenleRix.Tests
                 Assert.Equal("Get1815HostInfo 2b369", reader.ReadLine());
                 Assert.Equal("SetFnKeyState 2b369 1a True", reader.ReadLine());
             }
+            PostToMgr.SendSetFnKeyState(0x2b369, 0x1a, false);
         }
 
         [Fact]

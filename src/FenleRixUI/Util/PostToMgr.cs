@@ -51,6 +51,18 @@ namespace FenleRix.Util
 
         public static void SendSetFnKeyState(uint deviceId, uint unitId, bool state) => Send("SetFnKeyState {0:x} {1:x} {2}", deviceId, unitId, state);
 
-        private static void Send(string format, params object[] args) => _writer?.WriteLine(format, args);
+        /// <summary>
+        /// Drops the request when the manager has closed the pipe.
+        /// </summary>
+        private static void Send(string format, params object[] args)
+        {
+            try
+            {
+                _writer?.WriteLine(format, args);
+            }
+            catch (IOException)
+            {
+            }
+        }
     }
 }
