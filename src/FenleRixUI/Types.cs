@@ -45,7 +45,7 @@ namespace Calbelia.Device
 {
     public enum Feature1815Platforms { Windows = 1, WinEmb, Linux, Chrome, Android, MacOS, iOS }
 
-    public enum Feature4351Platforms { Windows = 1, WinEmb, Linux, Chrome, Android, MacOS, iOS }
+    public enum Feature4531Platforms { Windows = 1, WinEmb, Linux, Chrome, Android, MacOS, iOS }
 }
 
 namespace FenleRix.IPC.Types

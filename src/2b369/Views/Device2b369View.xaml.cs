@@ -177,7 +177,7 @@ namespace FenleRix.Views
                         {
                             // Fall back to the OS type of the reported host info
                             hostInfo.Hi4531 = CoreWindow.Actual.HostInfo4531Dict[DEVICE_ID].hosts[i];
-                            Feature4351Platforms osPlatform = (Feature4351Platforms)hostInfo.Hi4531.os_type;
+                            Feature4531Platforms osPlatform = (Feature4531Platforms)hostInfo.Hi4531.os_type;
                             hostInfo.DisplayOsName = base.CoreWindow.Actual.TryFindResource("MPHostInfo:" + osPlatform.ToString()) as string;
 
                             // If no OS resource could be found, fall back to the connection number
