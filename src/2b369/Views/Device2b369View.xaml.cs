@@ -196,7 +196,7 @@ namespace FenleRix.Views
                     }
                 }
 
-                HostInfoCollection = (ObservableCollection<CustomHostInfoObject>)hostInfoCol;
+                HostInfoCollection = hostInfoCol;
             }
         }
 
@@ -207,7 +207,7 @@ namespace FenleRix.Views
 
             if ((HostInfoCollection != null) && (HostInfoCollection.Count == (int)HostInfoID.HostIdMax) && (base.CoreWindow.Actual.HostInfo1815Dict[DEVICE_ID].current_host_index != -1))
             {
-                HostInfoCollection[(int)(base.CoreWindow.Actual.HostInfo1815Dict[DEVICE_ID].current_host_index)].IsActive = bIsActive;
+                HostInfoCollection[base.CoreWindow.Actual.HostInfo1815Dict[DEVICE_ID].current_host_index].IsActive = bIsActive;
             }
 
         }
